@@ -1,0 +1,5 @@
+using System.Windows;
+
+namespace Conversator {
+    public partial class App : Application {}
+}
