@@ -163,9 +163,17 @@ namespace Conversator
             Slot slot;
             int index;
 
-            public override void Redo() => state.Slots.Children.Insert(index, slot);
+            public override void Redo()
+            {
+                state.Slots.Children.Insert(index, slot);
+                state.pins.Insert(index, slot.Pin);
+            }
             public override string ToString() => $"Ответ добавлен";
-            public override void Undo()=> state.Slots.Children.Remove(slot);
+            public override void Undo()
+            {
+                state.Slots.Children.Remove(slot);
+                state.pins.Remove(slot.Pin);
+            }
             public AddSlot(State state, Slot slot)
             {
                 this.state = state;
@@ -199,9 +207,8 @@ namespace Conversator
             {
                 state.Slots.Children.Insert(index, slot);
                 if (connection != null) slot.Pin.Connect(connection);
-                // The pin is appended, not reinserted at index, so pins order can differ from slot
-                // order after Undo.
-                state.pins.Add(slot.Pin);
+                // The pin goes back at the slot's index, so pins stay in slot order.
+                state.pins.Insert(index, slot.Pin);
             }
             public RemoveSlot(State state, Slot slot)
             {

@@ -101,7 +101,10 @@ namespace Conversator {
         }
 
         private void Scroll(object sender, System.Windows.Controls.ScrollChangedEventArgs e) {
-            offset = new Vector2(e.HorizontalOffset, e.VerticalOffset);
+            // ScrollChanged bubbles up from the TextBoxes on the canvas too, so the offsets are
+            // read from the canvas's own ScrollViewer.
+            var viewer = (System.Windows.Controls.ScrollViewer) sender;
+            offset = new Vector2(viewer.HorizontalOffset, viewer.VerticalOffset);
         }
 
         #endregion
@@ -123,6 +126,10 @@ namespace Conversator {
             }
 
             nodes.Clear();
+
+            // The old tree's entries would act on blocks that are gone, so only Initial stays.
+            History.current = 0;
+            while (actions.Count > 1) actions.RemoveAt(1);
         }
 
         private void Save(object sender, ExecutedRoutedEventArgs e) {

@@ -32,6 +32,10 @@ namespace Conversator
         }
         private void BeginConnect(object sender, MouseButtonEventArgs e)
         {
+            // A pin has one outgoing line, so its link is broken, and recorded, before a new one
+            // is drawn.
+            if (transition != null)
+                CallDisconnect(sender, e);
             transition = new Transition(this);
 
             // (10, 10) is the pin's centre in its own coordinates, shifted by the canvas offset.
@@ -52,8 +56,8 @@ namespace Conversator
         {
             Vector2 targetPos = Mouse.GetPosition(MainWindow.main).ToVector2();
             HitTestResult result = VisualTreeHelper.HitTest(MainWindow.main, targetPos);
-            // Only a Border tagged "Input" counts as a drop target; anything else discards the
-            // temporary line.
+            // Only a Border tagged "Input" of another block counts as a drop target; anything else
+            // discards the temporary line.
             if(result != null && result.VisualHit.GetType() == typeof(Border) && ((Border)result.VisualHit).Tag?.ToString() == "Input")
             {
                 Border border = (Border)result.VisualHit;
@@ -61,11 +65,15 @@ namespace Conversator
                 // Climbs from the template's owner until it reaches the Node holding the input.
                 while (!parent.GetType().IsSubclassOf(typeof(Node)))
                     parent = ((FrameworkElement)parent).Parent;
-                Connect((Node)parent);
-                History.Add(new Action.Connect(this, (Node)parent));
+                if (parent != owner)
+                {
+                    Connect((Node)parent);
+                    History.Add(new Action.Connect(this, (Node)parent));
+                    return;
+                }
             }
-            else
-                if(transition != null) MainWindow.main.span.Children.Remove(transition);
+            if(transition != null) MainWindow.main.span.Children.Remove(transition);
+            transition = null;
         }
         /// <summary>
         /// Replaces any existing link, since a pin has at most one outgoing line; linking a node to
@@ -107,12 +115,14 @@ namespace Conversator
         {
             // Records history only when there was a link, so right-clicking an empty pin adds no
             // entry.
-            if (transition != null)
+            if (transition != null && transition.target != null)
                 History.Add(new Action.Disconnect(this, transition.target));
             Disconnect();
         }
         public void Disconnect()
         {
+            // A link still waiting for the pin to load is dropped too.
+            initialConnection = null;
             if (transition != null)
             {
                 transition.Break();
@@ -124,12 +134,16 @@ namespace Conversator
         }
 
         /// <summary>
-        /// Completes a Connect that was deferred before load.
+        /// Completes a Connect that was deferred before load, once: the pin loads again whenever
+        /// its block or answer is put back.
         /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
             if (initialConnection != null)
+            {
                 Connect(initialConnection);
+                initialConnection = null;
+            }
         }
     }
 }

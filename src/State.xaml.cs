@@ -46,6 +46,8 @@ namespace Conversator
         }
         private void Up(Slot sender)
         {
+            if (Slots.Children.IndexOf(sender) == 0)
+                return;
             History.Add(new Action.MoveSlot(this, sender, true));
             SlotUp(sender);
         }
@@ -57,6 +59,8 @@ namespace Conversator
             Slot upper = (Slots.Children[index - 1]) as Slot;
             Slots.Children.Remove(slot);
             Slots.Children.Insert(index - 1, slot);
+            pins.Remove(slot.Pin);
+            pins.Insert(index - 1, slot.Pin);
             // Distance between the two slots' centres: half of each height plus the 5-unit top
             // margin; for heights 20 and 30 that is 30.
             double offset = upper.ActualHeight / 2 + 5 + slot.ActualHeight / 2;
@@ -69,6 +73,8 @@ namespace Conversator
         }
         private void Down(Slot sender)
         {
+            if (Slots.Children.IndexOf(sender) == Slots.Children.Count - 1)
+                return;
             History.Add(new Action.MoveSlot(this, sender, false));
             SlotDown(sender);
         }
@@ -81,6 +87,8 @@ namespace Conversator
             Slot upper = (Slots.Children[index + 1]) as Slot;
             Slots.Children.Remove(slot);
             Slots.Children.Insert(index + 1, slot);
+            pins.Remove(slot.Pin);
+            pins.Insert(index + 1, slot.Pin);
             double offset = upper.ActualHeight / 2 + 5 + slot.ActualHeight / 2;
             if (upper.Pin.transition != null)
                 upper.Pin.transition.Y1 -= offset;
