@@ -46,16 +46,17 @@ namespace Conversator
         }
         private void Up(Slot sender)
         {
-            if (Slots.Children.IndexOf(sender) == 0)
-                return;
-            History.Add(new Action.MoveSlot(this, sender, true));
-            SlotUp(sender);
+            if (SlotUp(sender))
+                History.Add(new Action.MoveSlot(this, sender, true));
         }
-        public void SlotUp(Slot slot)
+        /// <summary>
+        /// Returns false when the slot is already first and nothing moved.
+        /// </summary>
+        public bool SlotUp(Slot slot)
         {
             int index = Slots.Children.IndexOf(slot);
             if (index == 0)
-                return;
+                return false;
             Slot upper = (Slots.Children[index - 1]) as Slot;
             Slots.Children.Remove(slot);
             Slots.Children.Insert(index - 1, slot);
@@ -70,20 +71,19 @@ namespace Conversator
                 upper.Pin.transition.Y1 += offset;
             if(slot.Pin.transition != null)   
                 slot.Pin.transition.Y1 -= offset;
+            return true;
         }
         private void Down(Slot sender)
         {
-            if (Slots.Children.IndexOf(sender) == Slots.Children.Count - 1)
-                return;
-            History.Add(new Action.MoveSlot(this, sender, false));
-            SlotDown(sender);
+            if (SlotDown(sender))
+                History.Add(new Action.MoveSlot(this, sender, false));
         }
-        public void SlotDown(Slot slot)
+        public bool SlotDown(Slot slot)
         {
             int index = Slots.Children.IndexOf(slot);
             // The last slot cannot move down.
             if (index == Slots.Children.Count-1)
-                return;
+                return false;
             Slot upper = (Slots.Children[index + 1]) as Slot;
             Slots.Children.Remove(slot);
             Slots.Children.Insert(index + 1, slot);
@@ -94,6 +94,7 @@ namespace Conversator
                 upper.Pin.transition.Y1 -= offset;
             if (slot.Pin.transition != null)
                 slot.Pin.transition.Y1 += offset;
+            return true;
         }
         private void Add(object sender, RoutedEventArgs e)
         {
