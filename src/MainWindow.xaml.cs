@@ -130,6 +130,10 @@ namespace Conversator {
             // The old tree's entries would act on blocks that are gone, so only Initial stays.
             History.current = 0;
             while (actions.Count > 1) actions.RemoveAt(1);
+
+            // The new tree has no file yet, so the next Save asks for one.
+            saveDialog.FileName = "";
+            Title = "Conversator";
         }
 
         private void Save(object sender, ExecutedRoutedEventArgs e) {
@@ -170,11 +174,11 @@ namespace Conversator {
         private void Open(object sender, ExecutedRoutedEventArgs e) {
             if (openDialog.ShowDialog() != System.Windows.Forms.DialogResult.OK) return;
 
+            New(sender, e);
+
             // The opened file becomes the save target, so a plain Save afterwards overwrites it.
             saveDialog.FileName = openDialog.FileName;
             Title = $"Conversator - {Path.GetFileName(saveDialog.FileName)}";
-
-            New(sender, e);
 
             var document = XDocument.Load(openDialog.FileName);
             var tree = document.FirstNode as XElement;
