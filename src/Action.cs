@@ -168,7 +168,7 @@ namespace Conversator
                 state.Slots.Children.Insert(index, slot);
                 state.pins.Insert(index, slot.Pin);
             }
-            public override string ToString() => $"Ответ добавлен";
+            public override string ToString() => "Ответ добавлен";
             public override void Undo()
             {
                 state.Slots.Children.Remove(slot);
@@ -202,7 +202,7 @@ namespace Conversator
                 slot.Pin.Disconnect();
                 state.pins.Remove(slot.Pin);
             }
-            public override string ToString() => $"Ответ удален";
+            public override string ToString() => "Ответ удален";
             public override void Undo()
             {
                 state.Slots.Children.Insert(index, slot);

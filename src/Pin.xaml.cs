@@ -97,7 +97,7 @@ namespace Conversator
 
             Transition t = new Transition(this);
 
-            Vector2 otherPos = ((Vector2)node.Margin.ToVector4() + new Vector2(10, 10));
+            Vector2 otherPos = node.Margin.ToVector4() + new Vector2(10, 10);
             Vector2 pos = (TransformToAncestor(MainWindow.main).Transform(new Vector2(10, 10)).ToVector2() + MainWindow.offset);
             MainWindow.main.span.Children.Insert(0, t);
 
