@@ -84,14 +84,14 @@ namespace Conversator
             // The last slot cannot move down.
             if (index == Slots.Children.Count-1)
                 return false;
-            Slot upper = (Slots.Children[index + 1]) as Slot;
+            Slot lower = (Slots.Children[index + 1]) as Slot;
             Slots.Children.Remove(slot);
             Slots.Children.Insert(index + 1, slot);
             pins.Remove(slot.Pin);
             pins.Insert(index + 1, slot.Pin);
-            double offset = upper.ActualHeight / 2 + 5 + slot.ActualHeight / 2;
-            if (upper.Pin.transition != null)
-                upper.Pin.transition.Y1 -= offset;
+            double offset = lower.ActualHeight / 2 + 5 + slot.ActualHeight / 2;
+            if (lower.Pin.transition != null)
+                lower.Pin.transition.Y1 -= offset;
             if (slot.Pin.transition != null)
                 slot.Pin.transition.Y1 += offset;
             return true;
