@@ -185,7 +185,7 @@ namespace Conversator {
             
             // Single throws if the root has no Characters or Nodes child, or more than one.
             var characters = new List<XElement>(((XElement) tree.Nodes().Single(element => ((XElement) element).Name.LocalName.Equals("Characters"))).Nodes().Select(node => (XElement) node));
-            var clear_nodes = new List<XElement>(((XElement) tree.Nodes().Single(element => ((XElement) element).Name.LocalName.Equals("Nodes"))).Nodes().Select(node => (XElement) node));
+            var nodeElements = new List<XElement>(((XElement) tree.Nodes().Single(element => ((XElement) element).Name.LocalName.Equals("Nodes"))).Nodes().Select(node => (XElement) node));
           
             foreach (var character in characters) {
                 Characters.Add(new Character(character.Attribute("name").Value));
@@ -193,17 +193,17 @@ namespace Conversator {
             
             // Every node is created before any link is made, because a link can point to a node
             // later in the file.
-            foreach (var node in clear_nodes) {
+            foreach (var node in nodeElements) {
                 CreateNode(Type.GetType(node.Attribute("type").Value), node);
             }
 
-            // The links depend on nodes[i] matching clear_nodes[i], which holds because New
+            // The links depend on nodes[i] matching nodeElements[i], which holds because New
             // emptied the collection and the nodes were added in file order. Each descendant with
             // a target attribute is matched to the pin at the same position, and a negative target
             // means that pin has no link.
             for(int i = 0; i < nodes.Count; i++) {
                 int j = 0;
-                foreach(var target in clear_nodes[i].Descendants().Select(element => int.Parse(element.Attribute("target").Value))) {
+                foreach(var target in nodeElements[i].Descendants().Select(element => int.Parse(element.Attribute("target").Value))) {
                     if (target >= 0) nodes[i].pins[j].Connect(nodes[target]);
                     j += 1;
                 }
